@@ -276,16 +276,16 @@ namespace ExcelCommunicator
             string ERROREX = "-2146826246";
 
             System.Data.DataTable table = new System.Data.DataTable("OUTPUT");
+            if (!(this.Output[this.Configuration.Outputs[index].FullName] is System.Array))
+            {
+                throw new ArrayTypeMismatchException("The output for the index " + index + " is not a range.");
+            }
+
             object[,] matrix = (object[,])this.Output[this.Configuration.Outputs[index].FullName];
             
             // get the dimensions of the matrix
             int rows = matrix.GetUpperBound(0);
             int columns = matrix.GetUpperBound(1);
-
-            if (!(this.Output[this.Configuration.Outputs[index].FullName] is System.Array))
-            {
-                throw new ArrayTypeMismatchException("The output for the index " + index + " is not a range.");
-            }
 
             // create the table columns
             for (int j = 1; j <= columns; j++)

@@ -55,5 +55,15 @@ namespace ExcelCommunicator.Tests
             object[,] model = (object[,])parser[0];
             Assert.Equal(12.0, model[4, 2]);
         }
+
+        [Fact]
+        public void GetTableRefusesAOneCellOutput()
+        {
+            Parser parser = new Parser();
+            parser.GetExcelOutputs(ConfigurationFile(), new object[] { 3, 4 });
+
+            ArrayTypeMismatchException e = Assert.Throws<ArrayTypeMismatchException>(() => parser.GetTable(2));
+            Assert.Equal("The output for the index 2 is not a range.", e.Message);
+        }
     }
 }
