@@ -188,8 +188,8 @@ namespace ExcelCommunicator
         private string GetFileName()
         {
             // A random number below 1000000 keeps file names from clashing, for example
-            // Chart48213.gif.
-            string fileName = "Chart" + Convert.ToString(new Random().Next(1000000)) + ".gif";
+            // Chart48213.gif; each call seeds its own Random, so calls in the same tick differ.
+            string fileName = "Chart" + Convert.ToString(new Random(Guid.NewGuid().GetHashCode()).Next(1000000)) + ".gif";
             string tempFolder = this.Configuration.TemporaryFolder;
             if (HttpContext.Current != null)
             {
@@ -276,7 +276,7 @@ namespace ExcelCommunicator
             string ERROREX = "-2146826246";
 
             System.Data.DataTable table = new System.Data.DataTable("OUTPUT");
-            if (!(this.Output[this.Configuration.Outputs[index].FullName] is System.Array))
+            if (!(this.Output[this.Configuration.Outputs[index].FullName] is object[,]))
             {
                 throw new ArrayTypeMismatchException("The output for the index " + index + " is not a range.");
             }

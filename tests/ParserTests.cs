@@ -124,13 +124,14 @@ namespace ExcelCommunicator.Tests
         }
 
         [Fact]
-        public void GetTableRefusesAOneCellOutput()
+        public void GetTableRefusesAOneCellOrChartOutput()
         {
             Parser parser = new Parser();
             parser.GetExcelOutputs(ConfigurationFile(), new object[] { 3, 4 });
 
             ArrayTypeMismatchException e = Assert.Throws<ArrayTypeMismatchException>(() => parser.GetTable(2));
             Assert.Equal("The output for the index 2 is not a range.", e.Message);
+            Assert.Throws<ArrayTypeMismatchException>(() => parser.GetTable(1));
         }
 
         [Fact]
